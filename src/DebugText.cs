@@ -39,6 +39,7 @@ public class DebugText : MonoBehaviour {
     /// Static, so the queue outlives any single instance.
     /// </summary>
     private static List<string> _logList = new List<string>();
+    private static string _printTxt = string.Empty;
 
     private void Awake() {
         // A second copy destroys its own GameObject at once, so only the first one stays.
@@ -101,6 +102,9 @@ public class DebugText : MonoBehaviour {
     public void prepare() {
         if(uiTxt) {
             uiTxt.text = string.Empty;
+            if(_printTxt.Length > 0) {
+                uiTxt.text = _printTxt + "\n";
+            }
 
             // The FPS value is refreshed about once a second from that frame's delta time alone.
             _delay -= Time.deltaTime;
@@ -125,8 +129,10 @@ public class DebugText : MonoBehaviour {
     }
 
     public void print(string txt) {
+        _printTxt = txt;
     }
 
     public void log(string txt) {
+        _logList.Add(txt);
     }
 }

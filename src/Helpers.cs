@@ -11,7 +11,7 @@ public static class Helpers
 	public const float Rad2Deg = 57.29583f;
 	
 	// degrees-to-radians conversion constant (float)
-	public const float Deg2Rad = 0.017463278f;
+	public const float Deg2Rad = 0.017453292f;
 	
 	private static System.Random Randomizer = new System.Random();
 	private static string StrDeviceID = string.Empty;

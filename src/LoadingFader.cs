@@ -86,7 +86,7 @@ public class LoadingFader : MonoBehaviour
 	/// Child objects are looked up once by name and cached in statics shared with any later
 	/// instance.
 	/// </summary>
-	public void StartFadeIn(bool showCircle, bool showTutor, bool showText)
+	public void StartFadeIn(bool showCircle, bool showTutor = false, bool showText = false)
 	{
 		showTutorial = showTutor;
 		
