@@ -91,6 +91,10 @@ public class ScoresView : MonoBehaviour {
 		HudEventsManager.Instance.AddListener(this,"ScoresButtonBack_Tap");
 		HudEventsManager.Instance.AddListener(this,"ScoresButtonChamp_Tap");
 		HudEventsManager.Instance.AddListener(this,"ScoresButtonSingle_Tap");
+		
+		buttonChamp.allowInputs = true;
+		buttonSingle.allowInputs = true;
+		buttonBack.allowInputs = true;
 	}
 	
 	void Update () {
