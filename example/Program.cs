@@ -54,6 +54,8 @@ public static class Player
 	/// </summary>
 	public static void Tap(string name, float seconds = 0f)
 	{
+		// A frame first, so a button made just now has started before it is pressed.
+		Engine.Frame();
 		GameObject go = GameObject.Find(name);
 		if (go == null)
 		{
