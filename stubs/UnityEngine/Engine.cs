@@ -73,7 +73,7 @@ namespace UnityEngine
 
 		internal static void LoadLevel(string name)
 		{
-			if (!_scenes.ContainsKey(name))
+			if (name == null || !_scenes.ContainsKey(name))
 			{
 				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
 				return;
