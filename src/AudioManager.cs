@@ -195,7 +195,7 @@ public class AudioManager : MonoBehaviour {
 				GameObject obj = sfxMap[clipTitle];
 				// The stored object must carry an AudioSource. Its clip is played, not the object
 				// itself.
-				AudioSource.PlayClipAtPoint( obj.audio.clip, pos );
+				AudioSource.PlayClipAtPoint( obj.audio.clip, pos, volSFX );
 				return true;
 			}
 		}

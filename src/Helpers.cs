@@ -191,6 +191,10 @@ public static class Helpers
 		case RuntimePlatform.Android:
 			resourcePath = Application.persistentDataPath + fileName;
 			break;
+
+		default:
+			resourcePath = fileName;
+			break;
 		}
 		
 		
