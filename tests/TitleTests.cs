@@ -22,4 +22,20 @@ public class TitleTests : GameTest
 		Assert.Equal(1, TheGame.Instance.GetTutorID());
 		Assert.Equal("Title", StateManager.Instance.GetPrevState());
 	}
+
+	[Fact]
+	public void TitleTermsOpensTheTermsPageAndOptionsGoesToTheOptionsMenu()
+	{
+		Player.Load("Title");
+		Engine.Run(0.6f);
+		Player.Tap("ButtonTerms");
+		Assert.Contains("[url] http://mobilegames.example/terms_of_service.html", Output());
+
+		Player.Tap("TitleButtonConfig");
+		Engine.Run(0.2f);
+		Assert.DoesNotContain("OptionsMenu", Output());
+		Engine.Run(0.2f);
+		Assert.Contains("Level 'OptionsMenu' couldn't be loaded", Output());
+		Assert.Equal(0, TheGame.Instance.GetTutorID());
+	}
 }
