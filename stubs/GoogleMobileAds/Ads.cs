@@ -18,7 +18,7 @@ namespace GoogleMobileAds.Api
 		public static readonly AdSize SmartBanner = new AdSize();
 	}
 
-	public enum AdPosition { Top, Bottom }
+	public enum AdPosition { Top }
 
 	/// <summary>
 	/// What the banner and the interstitial share here: the events, the load and the show.

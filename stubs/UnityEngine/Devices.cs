@@ -45,7 +45,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public float distance;
 	}
 
 	public static class Physics
@@ -66,7 +65,7 @@ namespace UnityEngine
 				if (_slab(ray.origin.x, ray.direction.x, c.x, box.size.x, ref near, ref far)
 					&& _slab(ray.origin.y, ray.direction.y, c.y, box.size.y, ref near, ref far)
 					&& _slab(ray.origin.z, ray.direction.z, c.z, box.size.z, ref near, ref far))
-					hits.Add(new RaycastHit { collider = box, distance = near });
+					hits.Add(new RaycastHit { collider = box });
 			}
 			return hits.ToArray();
 		}

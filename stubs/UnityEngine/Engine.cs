@@ -202,8 +202,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 960;
-		public static int height { get; set; } = 640;
+		public static int width { get { return 960; } }
+		public static int height { get { return 640; } }
 	}
 
 	public static class Debug

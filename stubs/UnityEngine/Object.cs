@@ -131,20 +131,21 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+		// Only active objects are searched, this one first.
+		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			List<T> found = new List<T>();
-			_collect(this, includeInactive, found);
+			_collect(this, found);
 			return found.ToArray();
 		}
 
-		static void _collect<T>(GameObject go, bool includeInactive, List<T> found) where T : Component
+		static void _collect<T>(GameObject go, List<T> found) where T : Component
 		{
-			if (!includeInactive && !go.activeInHierarchy) return;
+			if (!go.activeInHierarchy) return;
 			foreach (Component c in go._components)
 				if (c is T t && c) found.Add(t);
 			foreach (Transform child in go._transform._children)
-				_collect(child.gameObject, includeInactive, found);
+				_collect(child.gameObject, found);
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -200,10 +201,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
-		{
-			return _gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
+		public T[] GetComponentsInChildren<T>() where T : Component { return _gameObject.GetComponentsInChildren<T>(); }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
