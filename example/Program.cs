@@ -33,7 +33,11 @@ public static class Player
 			case "key": Key(); break;
 			case "send": Send(arg); break;
 			case "call": Call(arg, w[2], w.Length > 3 ? w[3] : null); break;
-			case "platform": Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), arg, true); break;
+			case "platform":
+				// Scripts read the platform when they start, so the scene starts again on it.
+				Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), arg, true);
+				Load(Application.loadedLevelName);
+				break;
 			case "look": Look(); break;
 			default:
 				Console.WriteLine("[player] commands: load SCENE, wait SECONDS, tap NAME [SECONDS], key, send EVENT, call OBJECT METHOD [ARG], platform NAME, look, quit");
