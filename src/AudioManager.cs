@@ -102,11 +102,11 @@ public class AudioManager : MonoBehaviour {
 				//如果BGM播放器为null，则创建一个
 				if( null == _container.audio || null == bgmSource )
 					bgmSource = _container.AddComponent( typeof(AudioSource) ) as AudioSource;
+				// Cancels any fade so Update does not keep lowering the new track.
+				fading = false;
+				volFade = volBGM;
 				//如果BGM正在播放则停止其播放
 				if( bgmSource.isPlaying ){
-					// Cancels any fade so Update does not keep lowering the new track.
-					fading = false;
-					volFade = volBGM;
 					bgmSource.Stop();
 				}
 				//加载BGM

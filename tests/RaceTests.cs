@@ -290,7 +290,10 @@ public class RaceTests : GameTest
 		Player.Send("OnRaceResultFailedEnded");
 		Assert.Contains("[ads] show banner", Output());
 		FailAndLeave();
-		InOrder(Output(), "[ads] hide banner", "[ads] show interstitial");
+		Engine.Run(1f);
+		InOrder(Output(), "[ads] hide banner", "[ads] show interstitial", "[audio] play menu");
+		// The failure's fade has already stopped the racing music; the next screen's keeps playing.
+		Assert.True(GameObject.Find("AudioManager").audio.isPlaying);
 	}
 
 	[Fact]
