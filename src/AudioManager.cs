@@ -53,8 +53,8 @@ public class AudioManager : MonoBehaviour {
 	
 	void Awake(){
 		// A second instance destroys its own object. The state is static, so the first instance
-		// keeps control.
-		if( !!_instance )
+		// keeps control; a scene copy that Instance already found is kept.
+		if( !!_instance && _instance != this )
 			DestroyImmediate( gameObject );
 		else{
 			_instance = this;
@@ -171,12 +171,13 @@ public class AudioManager : MonoBehaviour {
 		bgmMap.Clear();
 	}
 	public bool AddSound( string clipTitle, string prefabName ){
-		// Each title instantiates its prefab once and keeps that instance. A repeated title
-		// returns false.
+		// Each title instantiates its prefab once and keeps that instance across scene loads. A
+		// repeated title returns false.
 		if( !sfxMap.ContainsKey( clipTitle ) ){
 			GameObject refsfx = Resources.Load( prefabName, typeof(GameObject) ) as GameObject;
 			if( !!refsfx ){
 				GameObject newsfx =  Instantiate( refsfx ) as GameObject;
+				DontDestroyOnLoad( newsfx );
 				sfxMap.Add( clipTitle, newsfx );
 				return true;
 			}
@@ -222,6 +223,8 @@ public class AudioManager : MonoBehaviour {
 		return false;
 	}
 	public void CleanSoundList(){
+		foreach( GameObject sfx in sfxMap.Values )
+			Destroy( sfx );
 		sfxMap.Clear();
 	}
 	// Update is called once per frame

@@ -99,8 +99,9 @@ public class ButtonBasic : MonoBehaviour {
 
 	/// <summary>
 	/// Hits are matched by collider name, so objects sharing this name all react. Only a Began
-	/// touch claims the button, and only that finger's Ended releases it. A touch whose ray hits
-	/// nothing drops ownership without an Up event. At most one event is handled per frame.
+	/// touch claims the button, and only that finger's Ended releases it. The owning finger's touch
+	/// whose ray hits nothing, or that ends off the button, cancels the press without an Up event.
+	/// At most one event is handled per frame.
 	/// </summary>
 	private void _handleMobileInputs(){
 		if( !!inputCamera ){
@@ -110,6 +111,7 @@ public class ButtonBasic : MonoBehaviour {
 				if( hits.Length == 0 ){
 					if( t.fingerId == touchID ){
 						touchID = -1;
+						_inputExitMe( t.fingerId );
 					}
 				}
 				else{ 
@@ -133,6 +135,11 @@ public class ButtonBasic : MonoBehaviour {
 								}
 							}
 						}
+					}
+					if( t.phase == TouchPhase.Ended && t.fingerId == touchID ){
+						// The owning finger lifted over other colliders only: the press is cancelled.
+						touchID = -1;
+						_inputExitMe( t.fingerId );
 					}
 				}
 			}

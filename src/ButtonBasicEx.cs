@@ -124,10 +124,11 @@ public class ButtonBasicEx : MonoBehaviour {
                 RaycastHit[] hitInfo = Physics.RaycastAll(touchRay, 100.0f);
 
                 if(hitInfo.Length == 0) {
-                    // A finger that leaves all colliders drops its ownership without sending an Up
+                    // A finger that leaves all colliders cancels its press without sending an Up
                     // event.
                     if(touch.fingerId == touchID) {
                         touchID = -1;
+                        _inputExitMe(touch.fingerId);
                     }
                     continue;
                 }
@@ -153,6 +154,11 @@ public class ButtonBasicEx : MonoBehaviour {
                             return;
                         }
                     }
+                }
+                // The owning finger lifted over other colliders only: the press is cancelled.
+                if(touch.phase == TouchPhase.Ended && touch.fingerId == touchID) {
+                    touchID = -1;
+                    _inputExitMe(touch.fingerId);
                 }
             }
         }

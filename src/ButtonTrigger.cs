@@ -83,8 +83,9 @@ public class ButtonTrigger : MonoBehaviour {
         buttonEndTime = endDelay;
         if(!triggered) {
             triggered = true;
-            // Sets the colour without checking hasMaterial.
-            renderer.material.color = colorTrigger;
+            if(hasMaterial) {
+                renderer.material.color = colorTrigger;
+            }
         }
     }
 
@@ -136,8 +137,9 @@ public class ButtonTrigger : MonoBehaviour {
 
                 if(hitInfo.Length == 0) {
                     if(touch.fingerId == touchID) {
-                        // A finger that leaves every collider drops ownership with no Up event.
+                        // A finger that leaves every collider cancels its press with no Up event.
                         touchID = -1;
+                        _inputExitMe(touch.fingerId);
                     }
                     continue;
                 }
@@ -159,6 +161,11 @@ public class ButtonTrigger : MonoBehaviour {
                             return;
                         }
                     }
+                }
+                // The owning finger lifted over other colliders only: the press is cancelled.
+                if(touch.phase == TouchPhase.Ended && touch.fingerId == touchID) {
+                    touchID = -1;
+                    _inputExitMe(touch.fingerId);
                 }
             }
         }
@@ -300,7 +307,9 @@ public class ButtonTrigger : MonoBehaviour {
                         // releases.
                         if(!triggered) {
                             triggered = true;
-                            renderer.material.color = colorTrigger;
+                            if(hasMaterial) {
+                                renderer.material.color = colorTrigger;
+                            }
                         }
                     }
                 }
@@ -309,9 +318,8 @@ public class ButtonTrigger : MonoBehaviour {
             buttonState = 0;
             mouseDown = false;
             mouseHold = false;
-            // The trigger colour set just above is replaced here at once by the over or idle
-            // colour.
-            if(hasMaterial) {
+            // An armed trigger keeps its colour; otherwise the over or idle colour is shown.
+            if(hasMaterial && !triggered) {
                 if(isEnable) {
                     if(mouseOver) {
                         renderer.material.color = colorOver;

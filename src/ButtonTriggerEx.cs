@@ -122,9 +122,10 @@ public class ButtonTriggerEx : MonoBehaviour {
                 RaycastHit[] hitInfo = Physics.RaycastAll(touchRay, 100.0f);
 
                 if(hitInfo.Length == 0) {
-                    // A finger leaving every collider drops ownership with no Up event.
+                    // A finger leaving every collider cancels its press with no Up event.
                     if(touch.fingerId == touchID) {
                         touchID = -1;
+                        _inputExitMe(touch.fingerId);
                     }
                     continue;
                 }
@@ -146,6 +147,11 @@ public class ButtonTriggerEx : MonoBehaviour {
                             return;
                         }
                     }
+                }
+                // The owning finger lifted over other colliders only: the press is cancelled.
+                if(touch.phase == TouchPhase.Ended && touch.fingerId == touchID) {
+                    touchID = -1;
+                    _inputExitMe(touch.fingerId);
                 }
             }
         }

@@ -43,12 +43,12 @@ public class DebugText : MonoBehaviour {
 
     private void Awake() {
         // A second copy destroys its own GameObject at once, so only the first one stays.
-        if(_instance) {
+        if(_instance && _instance != this) {
             DestroyImmediate(gameObject);
         } else {
             _instance = this;
 
-            if(null == uiTxt) {
+            if(null == uiTxt && gameObject.guiText) {
                 uiTxt = gameObject.guiText;
                 // With the screen centre as offset, the text sits near the top-left corner, e.g.
                 // -400,300 on an 800x600 screen.

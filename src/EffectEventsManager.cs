@@ -41,7 +41,7 @@ public class EffectEventsManager : MonoBehaviour
 	{
 		// A second copy, such as one placed in the next loaded scene, destroys its whole
 		// GameObject, not just this component.
-		if( _instance )
+		if( _instance && _instance != this )
 		{
 			DestroyImmediate(gameObject);
 		}
@@ -91,9 +91,8 @@ public class EffectEventsManager : MonoBehaviour
 		if(!Listeners.ContainsKey(EventName))
 			return;
 		
-		// A receiver that adds or removes listeners for this same event during the loop will break
-		// the enumeration.
-		foreach(Component component in Listeners[EventName])
+		// A copy of the list, so a receiver may add or remove listeners of this event.
+		foreach(Component component in Listeners[EventName].ToArray())
 		{
 			// Using SendMessage
 			// http://unity3d.com/support/documentation/ScriptReference/GameObject.SendMessage.html

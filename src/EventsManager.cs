@@ -36,8 +36,8 @@ public class EventsManager : MonoBehaviour
 	void Awake()
 	{
 		// Duplicates arriving with a later scene are removed immediately, whole GameObject
-		// included.
-		if( _instance )
+		// included; a scene copy that Instance already found is kept.
+		if( _instance && _instance != this )
 		{
 			DestroyImmediate(gameObject);
 		}
@@ -85,8 +85,8 @@ public class EventsManager : MonoBehaviour
 		if(!Listeners.ContainsKey(EventName))
 			return;
 		
-		// Changing this event's list from inside a receiver invalidates this enumeration.
-		foreach(Component component in Listeners[EventName])
+		// A copy of the list, so a receiver may add or remove listeners of this event.
+		foreach(Component component in Listeners[EventName].ToArray())
 		{
 			// Using SendMessage
 			// http://unity3d.com/support/documentation/ScriptReference/GameObject.SendMessage.html

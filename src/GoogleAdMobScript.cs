@@ -8,7 +8,7 @@ public class GoogleAdMobScript : MonoBehaviour
 {
 	public const int AD_BANNER = 1,
 					AD_FULLSCREEN = 2;
-	static int		adType = AD_FULLSCREEN;
+	static int		adType = 0;
 		
 	static public void Request( int adUnitType = AD_FULLSCREEN ) {
 		if( adType == adUnitType ) return;
@@ -165,6 +165,9 @@ public class GoogleAdMobScript : MonoBehaviour
 	private static void HandleInterClosed(object sender, EventArgs args)
 	{
 		adsOpened = false;
+		// A shown interstitial is spent: load the next one.
+		adsLoaded = false;
+		_requestInterstitial();
 	}
 
 	private static void HandleInterLeftApplication(object sender, EventArgs args)

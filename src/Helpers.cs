@@ -175,21 +175,21 @@ public static class Helpers
 	{
 		string resourcePath = string.Empty;
 		
-		// Unlisted platforms keep an empty prefix, so fileName alone is passed to Resources.Load.
+		// Resources.Load takes a path relative to the Resources folder on every platform.
 		switch(Application.platform)
 		{
 		case RuntimePlatform.WindowsEditor: // this is platform in unity editor
 		case RuntimePlatform.WindowsPlayer:
-			resourcePath = "Assets" + fileName; // this is for resources folder
+			resourcePath = fileName;
 			break;
 			
 		case RuntimePlatform.OSXPlayer:
-			resourcePath = Application.persistentDataPath + fileName;
+			resourcePath = fileName;
 			break;
 			
 		case RuntimePlatform.IPhonePlayer:
 		case RuntimePlatform.Android:
-			resourcePath = Application.persistentDataPath + fileName;
+			resourcePath = fileName;
 			break;
 
 		default:

@@ -31,7 +31,7 @@ public class HudEventsManager : MonoBehaviour
 	
 	void Awake()
 	{
-		if( _instance )
+		if( _instance && _instance != this )
 		{
 			DestroyImmediate(gameObject);
 		}
@@ -80,8 +80,8 @@ public class HudEventsManager : MonoBehaviour
 		if(!Listeners.ContainsKey(EventName))
 			return;
 		
-		// Receivers must not add or remove listeners of this event while it is being dispatched.
-		foreach(Component component in Listeners[EventName])
+		// A copy of the list, so a receiver may add or remove listeners of this event.
+		foreach(Component component in Listeners[EventName].ToArray())
 		{
 			// http://unity3d.com/support/documentation/ScriptReference/GameObject.SendMessage.html
 			component.SendMessage( EventName, Sender, SendMessageOptions.DontRequireReceiver );

@@ -41,7 +41,7 @@ public class InputsManager : MonoBehaviour
 	void Awake()
 	{
 		// Later duplicates destroy their entire GameObject right away.
-		if( _instance )
+		if( _instance && _instance != this )
 		{
 			DestroyImmediate(gameObject);
 		}
@@ -96,8 +96,8 @@ public class InputsManager : MonoBehaviour
 		if(!Listeners.ContainsKey(EventName))
 			return;
 		
-		// The list must not change during dispatch, including from inside a receiver.
-		foreach(Component component in Listeners[EventName])
+		// A copy of the list, so a receiver may add or remove listeners of this event.
+		foreach(Component component in Listeners[EventName].ToArray())
 		{
 			// Using SendMessage
 			// http://unity3d.com/support/documentation/ScriptReference/GameObject.SendMessage.html

@@ -30,7 +30,7 @@ public class LoadingFader : MonoBehaviour
 	
 	void Awake()
 	{
-		if( _instance )
+		if( _instance && _instance != this )
 		{
 			// Extra copies from later scenes destroy their whole GameObject.
 			DestroyImmediate(gameObject);

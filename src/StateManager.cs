@@ -26,7 +26,7 @@ public class StateManager : MonoBehaviour {
 	private string _prevState = string.Empty;
 
 	void Awake() {
-		if( _instance ) {
+		if( _instance && _instance != this ) {
 			DestroyImmediate( gameObject );
 		} else {
 			_instance = this;

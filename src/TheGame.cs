@@ -119,7 +119,7 @@ public class TheGame : MonoBehaviour {
 	private int _tutorExID;
 
 	void Awake() {
-		if( _instance ) {
+		if( _instance && _instance != this ) {
 			DestroyImmediate( gameObject );
 		} else {
 			_instance = this;

@@ -16,6 +16,7 @@ public class PartsTests : GameTest
 	{
 		readonly List<string> _got = new List<string>();
 		public Component sender;
+		public dynamic leaveOnPing;
 
 		public string Got() { string got = string.Join(" ", _got); _got.Clear(); return got; }
 
@@ -34,7 +35,7 @@ public class PartsTests : GameTest
 		void ButtonTerms_Up(Component c) { R(c); }
 		void ButtonTerms_Tap(Component c) { R(c); }
 		void ButtonTerms_Hold(Component c) { R(c); }
-		void Ping(Component c) { R(c); }
+		void Ping(Component c) { R(c); leaveOnPing?.RemoveListener(this, "Ping"); }
 		void OnLoadingInEnded(Component c) { R(c); }
 		void OnLoadingOutEnded(Component c) { R(c); }
 		void FadeInEnded(Component c) { R(c); }
@@ -164,6 +165,13 @@ public class PartsTests : GameTest
 	public void EventManagersDispatchByMethodNameRemoveEveryDuplicateDropDestroyedListenersOnLoadAndStaySingle()
 	{
 		Engine.RegisterScene("Empty", () => { });
+		// Its own Awake after Instance found it by name, as for one placed in a scene.
+		foreach (Component single in new Component[] { EventsManager.Instance, HudEventsManager.Instance, InputsManager.Instance,
+			EffectEventsManager.Instance, AudioManager.Instance, TheGame.Instance, StateManager.Instance, LoadingFader.Instance, DebugText.Instance })
+		{
+			single.SendMessage("Awake");
+			Assert.True(single);
+		}
 		foreach (dynamic manager in new object[] { EventsManager.Instance, HudEventsManager.Instance, InputsManager.Instance, EffectEventsManager.Instance })
 		{
 			Listener kept = Listen(manager, "Ping", "Ping");
@@ -191,6 +199,14 @@ public class PartsTests : GameTest
 			second.AddComponent(manager.GetType());
 			Assert.False(second);
 			Assert.Same(manager, manager.GetType().GetProperty("Instance").GetValue(null));
+
+			// A receiver that leaves while the event is dispatched.
+			Listener other = Listen(manager, "Ping");
+			kept.leaveOnPing = manager;
+			manager.Dispatch(null, "Ping");
+			manager.Dispatch(null, "Ping");
+			Assert.Equal("Ping", kept.Got());
+			Assert.Equal("Ping Ping", other.Got());
 			manager.ClearListeners();
 		}
 	}
@@ -236,6 +252,10 @@ public class PartsTests : GameTest
 		Assert.True(audio.PlaySound("bump", new Vector3(3f, 0f, 0f)));
 		Assert.False(audio.PlaySound("none", Vector3.zero));
 		Assert.Contains("[audio] play sfx_carbump01 at (3, 0, 0) volume 0.5", Output());
+		Engine.RegisterScene("Empty", () => { });
+		Application.LoadLevel("Empty");
+		Assert.True(audio.PlaySound("bump", Vector3.zero));
+		Assert.Equal("[audio] play sfx_carbump01 at (0, 0, 0) volume 0.5\n", Output());
 
 		GameObject tap = new GameObject("Tap");
 		tap.AddComponent<AudioEvents>();
@@ -384,18 +404,14 @@ public class PartsTests : GameTest
 		Assert.False(Helpers.ScreenPointCollided(cam, new Vector3(55f, 65f, 0f), "Deep", 1 << 4));
 		Assert.False(Helpers.ScreenPointCollided(cam, new Vector3(80f, 65f, 0f), "Deep", -1));
 
-		TextAsset inAssets = new TextAsset(), inData = new TextAsset();
-		Resources.Register("Assets/parts.txt", inAssets);
-		Resources.Register(Application.persistentDataPath + "/parts.txt", inData);
-		Application.platform = RuntimePlatform.WindowsEditor;
-		Assert.Same(inAssets, Helpers.LoadAsset("/parts.txt", typeof(TextAsset)));
-		Application.platform = RuntimePlatform.Android;
-		Assert.Same(inData, Helpers.LoadAsset("/parts.txt", typeof(TextAsset)));
-		Assert.Null(Helpers.LoadAsset("/parts.txt", typeof(Material)));
-		TextAsset plain = new TextAsset();
-		Resources.Register("/parts.txt", plain);
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		Assert.Same(plain, Helpers.LoadAsset("/parts.txt", typeof(TextAsset)));
+		TextAsset asset = new TextAsset();
+		Resources.Register("Data/parts", asset);
+		foreach (RuntimePlatform platform in new[] { RuntimePlatform.WindowsEditor, RuntimePlatform.OSXPlayer, RuntimePlatform.Android, RuntimePlatform.LinuxPlayer })
+		{
+			Application.platform = platform;
+			Assert.Same(asset, Helpers.LoadAsset("Data/parts", typeof(TextAsset)));
+		}
+		Assert.Null(Helpers.LoadAsset("Data/parts", typeof(Material)));
 
 		Assert.Equal((float)(Math.PI / 180), Helpers.Deg2Rad);
 		AndroidJavaObject.deviceSettings["android_id"] = "9774d56d682e549c";
@@ -405,20 +421,23 @@ public class PartsTests : GameTest
 	}
 
 	[Fact]
-	public void AdsRequestShowAndHideTheBannerThenTheFullscreenAd()
+	public void AdsLoadTheFirstFullscreenAdAndAFreshOneAfterEachShowThenShowAndHideTheBanner()
 	{
+		string interstitial = "[log] Interstitial Ad. loaded\n[ads] show interstitial unexpected_platform\n";
+		GoogleAdMobScript.Request(GoogleAdMobScript.AD_FULLSCREEN);
+		GoogleAdMobScript.Show();
+		GoogleAdMobScript.Hide();
+		GoogleAdMobScript.Request(GoogleAdMobScript.AD_FULLSCREEN);
+		GoogleAdMobScript.Show();
+		Assert.Equal(interstitial + interstitial + "[log] Interstitial Ad. loaded\n", Output());
 		GoogleAdMobScript.Request(GoogleAdMobScript.AD_BANNER);
 		GoogleAdMobScript.Show();
 		GoogleAdMobScript.Hide();
 		Assert.Equal("[log] Banner Ad. loaded\n[ads] show banner unexpected_platform\n[ads] hide banner\n", Output());
 		GoogleAdMobScript.Request(GoogleAdMobScript.AD_FULLSCREEN);
-		GoogleAdMobScript.Show();
-		GoogleAdMobScript.Hide();
-		GoogleAdMobScript.Request(GoogleAdMobScript.AD_FULLSCREEN);
-		Assert.Equal("[ads] hide banner\n[log] Interstitial Ad. loaded\n[ads] show interstitial unexpected_platform\n", Output());
 		GoogleAdMobScript.Request(GoogleAdMobScript.AD_BANNER);
 		GoogleAdMobScript.Show();
-		Assert.Equal("[ads] show banner unexpected_platform\n", Output());
+		Assert.Equal("[ads] hide banner\n[ads] show banner unexpected_platform\n", Output());
 	}
 
 	[Fact]
@@ -465,19 +484,31 @@ public class PartsTests : GameTest
 		Assert.Equal("", hud.Got());
 	}
 
-	[Fact]
-	public void TouchedButtonAnswersOnlyTheFingerThatBeganOnIt()
+	[Theory]
+	[InlineData(typeof(ButtonBasic))]
+	[InlineData(typeof(ButtonBasicEx))]
+	[InlineData(typeof(ButtonTrigger))]
+	[InlineData(typeof(ButtonTriggerEx))]
+	public void TouchedButtonAnswersOnlyTheFingerThatBeganOnItAndDropsAPressThatLeavesIt(Type kind)
 	{
 		Application.platform = RuntimePlatform.Android;
-		Button(typeof(ButtonTrigger));
-		Listener hud = Hud("Btn");
+		Listener hud = Hud(Button(kind).name);
+		GameObject other = new GameObject("Other");
+		other.transform.position = new Vector3(300f, 40f, 10f);
+		other.AddComponent<BoxCollider>().size = new Vector3(120f, 50f, 1f);
 		Touches(At(2, TouchPhase.Began, 500f));
 		Touches(At(2, TouchPhase.Ended));
 		Touches(At(0, TouchPhase.Began));
 		Touches(At(0, TouchPhase.Stationary), At(1, TouchPhase.Ended));
 		Assert.Equal("Down", hud.Got());
+		// Slid off into empty space, then lifted over another button: each press is dropped.
+		Touches(At(0, TouchPhase.Moved, 500f));
+		Touches(At(0, TouchPhase.Ended, 500f));
+		Touches(At(1, TouchPhase.Began));
+		Touches(At(1, TouchPhase.Ended, 300f));
+		Touches(At(0, TouchPhase.Began));
 		Touches(At(0, TouchPhase.Ended));
-		Assert.Equal("Tap Up", hud.Got());
+		Assert.Equal("Down Down Tap Up", hud.Got());
 	}
 
 	[Fact]

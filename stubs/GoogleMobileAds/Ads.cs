@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads plug-in (not its code): there is no ad network here, so every
-// ad loads at once as a blank ad, and showing or hiding it is printed as "[ads] ...".
+// ad loads at once as a blank ad, showing or hiding it is printed as "[ads] ...", and a fullscreen
+// ad closes as soon as it is shown.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -45,7 +46,17 @@ namespace GoogleMobileAds.Api
 
 		public bool IsLoaded() { return _loaded; }
 
-		public void Show() { Console.WriteLine("[ads] show " + _kind + " " + _adUnitId); }
+		public void Show()
+		{
+			Console.WriteLine("[ads] show " + _kind + " " + _adUnitId);
+			// A fullscreen ad is spent once shown; with nobody here to look at it, it closes at once.
+			if (this is InterstitialAd)
+			{
+				_loaded = false;
+				AdOpened?.Invoke(this, EventArgs.Empty);
+				AdClosed?.Invoke(this, EventArgs.Empty);
+			}
+		}
 	}
 
 	public class BannerView : Ad
