@@ -106,8 +106,8 @@ public class ButtonBasic : MonoBehaviour {
 	private void _handleMobileInputs(){
 		if( !!inputCamera ){
 			foreach( Touch t in Input.touches ){
-				Ray ropRay = inputCamera.ScreenPointToRay( t.position );
-				RaycastHit[] hits = Physics.RaycastAll( ropRay, 100f );
+				Ray touchRay = inputCamera.ScreenPointToRay( t.position );
+				RaycastHit[] hits = Physics.RaycastAll( touchRay, 100f );
 				if( hits.Length == 0 ){
 					if( t.fingerId == touchID ){
 						touchID = -1;

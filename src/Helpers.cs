@@ -244,20 +244,20 @@ public static class Helpers
 		
 		// Searches the first "[section]" occurrence; the parameter is looked up from there to the
 		// end of the text, so later sections can match too.
-		int sectionSerach = stringText.IndexOf("[" + section + "]");
+		int sectionSearch = stringText.IndexOf("[" + section + "]");
 		
-		if (sectionSerach != -1)
+		if (sectionSearch != -1)
 		{
 			
-			int tmpFirst, tmpSecon, pos;
+			int tmpFirst, tmpSecond, pos;
 			
-			string secondText = stringText.Substring(sectionSerach);
+			string secondText = stringText.Substring(sectionSearch);
 			
 			// parameter is used as regex text unescaped; the word boundaries keep "speed" from
 			// matching "maxspeed".
-			string patern = string.Format(@"\b{0}\b", parameter); 
+			string pattern = string.Format(@"\b{0}\b", parameter); 
 			
-			Regex rx = new Regex( patern );
+			Regex rx = new Regex( pattern );
 			
 			tmpFirst = rx.Match(secondText).Index;
 			
@@ -265,24 +265,24 @@ public static class Helpers
 			// section header position.
 			if (tmpFirst != 0)
 			{
-				tmpSecon = secondText.Substring(tmpFirst).IndexOf('\n');
+				tmpSecond = secondText.Substring(tmpFirst).IndexOf('\n');
 				
-				if (tmpSecon == -1)
+				if (tmpSecond == -1)
 				{
-					tmpSecon = secondText.Length - tmpFirst;
+					tmpSecond = secondText.Length - tmpFirst;
 				}
 				
 				// A "#" on the line cuts the length so trailing comments are excluded.
-				pos = secondText.Substring(tmpFirst, tmpSecon).IndexOf('#');
+				pos = secondText.Substring(tmpFirst, tmpSecond).IndexOf('#');
 				
 				if (pos != -1)
 				{
-					tmpSecon = pos;
+					tmpSecond = pos;
 				}
 				
 				// Steps back two characters to include any "#" before the key; a line commented
 				// out that way yields an empty value.
-				string element = secondText.Substring(tmpFirst - 2, tmpSecon + 2);
+				string element = secondText.Substring(tmpFirst - 2, tmpSecond + 2);
 				
 				pos = element.IndexOf("#");
 				if (pos == -1)

@@ -435,19 +435,19 @@ public class RacingState : MonoBehaviour {
 			modifiedData = true;
 		}
 		
-		TheGame._CarData tmpTheData = TheGame.Instance.GetCarData(TheGame.Instance.GetCarID());
-		string prefabStr = "Prefabs/Cars/" + tmpTheData.prefab;
+		TheGame._CarData carData = TheGame.Instance.GetCarData(TheGame.Instance.GetCarID());
+		string prefabStr = "Prefabs/Cars/" + carData.prefab;
 		
 		// instantiate car
 		Object tmpObj = Resources.Load(prefabStr);
-		GameObject tmpLGO = (GameObject) Instantiate(tmpObj);
-		tmpLGO.name = "GameCar";
-		tmpLGO.transform.position = new Vector3(0.0f,1.0f,-5.0f);
+		GameObject carGO = (GameObject) Instantiate(tmpObj);
+		carGO.name = "GameCar";
+		carGO.transform.position = new Vector3(0.0f,1.0f,-5.0f);
 		
 		// handle car data
 		GameCar tmpCar = (GameCar) Helpers.GetComponentByName("GameCar",typeof(GameCar));
 		tmpCar.CarID = carID;
-		tmpCar.CarClass = tmpTheData.level;
+		tmpCar.CarClass = carData.level;
 		TheGame._PaintData paintData = TheGame.Instance.GetCarPaint(carID,paintID);
 		string matStr = paintData.material;
 		string decStr = paintData.prefab;
@@ -472,7 +472,7 @@ public class RacingState : MonoBehaviour {
 		GameObject shadowGO = (GameObject) Instantiate(tmpObj);
 		shadowGO.name = "CarShadow";
 		CarShadow carShadow= (CarShadow) Helpers.GetComponentByName("CarShadow",typeof(CarShadow));
-		carShadow.car = tmpLGO.transform;
+		carShadow.car = carGO.transform;
 		
 		// instantiate controller
 		tmpObj = Resources.Load("Prefabs/UI/ControllerHUD");
@@ -706,8 +706,8 @@ public class RacingState : MonoBehaviour {
 				if( TheGame.Instance.IsRunningMobile() == true ) {
 					// On mobile only a touch that began this frame counts, so a finger still held
 					// from racing does not skip the results.
-					foreach(Touch blaBla in Input.touches) {
-						if( blaBla.phase == TouchPhase.Began ) {
+					foreach(Touch touch in Input.touches) {
+						if( touch.phase == TouchPhase.Began ) {
 							pressed = true;
 							break;
 						}

@@ -450,10 +450,10 @@ public class TrackSelection : MonoBehaviour {
 	void _showTutorEx() {
 		_disableButtons();
 		
-		int tutorEX = TheGame.Instance.GetTutorExID();
+		int tutorExID = TheGame.Instance.GetTutorExID();
 		// Bit 2 marks that this overlay has been seen. It is shown once; buttons come back on in
 		// OnTutorExEnded.
-		if( ( tutorEX & 2 ) == 0 ) {
+		if( ( tutorExID & 2 ) == 0 ) {
 			if( null == tutorEx ) {
 				tutorEx = (GameObject)Instantiate( Resources.Load( "Prefabs/UI/TutorialExOverlay" ) );
 			}
