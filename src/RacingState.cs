@@ -71,7 +71,7 @@ public class RacingState : MonoBehaviour {
 		
 		// set status to complete
 		if( ScoresManager.Instance().GetScore(gameMode,gameLevel,currTrack)._status == (int)TheGame._TrackStatus.OpenNotDone ) {
-			ScoresManager.Instance().SetStatus(gameMode,gameLevel,currTrack, 2);
+			ScoresManager.Instance().SetStatus(gameMode,gameLevel,currTrack, ScoresManager.STAGESCORE_STATUS_COMPLETED);
 			ScoresManager.Instance().Save();
 		}
 		
@@ -102,7 +102,7 @@ public class RacingState : MonoBehaviour {
 		
 		// set status
 		if( ScoresManager.Instance().GetScore(gameMode,gameLevel,currTrack)._status == (int)TheGame._TrackStatus.OpenNotDone ) {
-			ScoresManager.Instance().SetStatus(gameMode,gameLevel,currTrack, 2);
+			ScoresManager.Instance().SetStatus(gameMode,gameLevel,currTrack, ScoresManager.STAGESCORE_STATUS_COMPLETED);
 			ScoresManager.Instance().Save();
 		}
 		
@@ -260,7 +260,7 @@ public class RacingState : MonoBehaviour {
 		
 		int lvl = GameSaveData.Instance().GetChampLevel();
 		
-		if( lvl == 3 ) {
+		if( lvl == TheGame.LEVEL_HARD ) {
 			int st = GameSaveData.Instance().GetCarStatus((int)TheGame._CarList.SI);
 			// Status values below Ready mean still locked; a car already Ready or beyond is not
 			// unlocked twice or reported again.
@@ -269,7 +269,7 @@ public class RacingState : MonoBehaviour {
 				TheGame.Instance.SetUnlockData("- Car S.I.");
 				++_count;
 			}
-		} else if( lvl == 4 ) {
+		} else if( lvl == TheGame.LEVEL_SUPER ) {
 			int st = GameSaveData.Instance().GetCarStatus((int)TheGame._CarList.FF);
 			if( (int)TheGame._CarStatus.Ready > st ) {
 				GameSaveData.Instance().SetCarStatus((int)TheGame._CarList.FF,(int)TheGame._CarStatus.Ready);
@@ -334,10 +334,10 @@ public class RacingState : MonoBehaviour {
 		
 		switch( _gLevel )
 		{
-		case 1:	// car
-		case 2:	// v8
-		case 3:	// si 
-		case 4:	// ff
+		case TheGame.LEVEL_EASY:	// car
+		case TheGame.LEVEL_NORMAL:	// v8
+		case TheGame.LEVEL_HARD:	// si 
+		case TheGame.LEVEL_SUPER:	// ff
 			if( TheGame.Instance.GetTrackID() > 2 ) {
 				AudioManager.Instance.PlayTitle("Racing03");
 			} else if( TheGame.Instance.GetTrackID() > 1 ) {
@@ -346,7 +346,7 @@ public class RacingState : MonoBehaviour {
 				AudioManager.Instance.PlayTitle("Racing01");
 			}
 			break;
-		case 5:	// rb
+		case TheGame.LEVEL_EXTRA:	// rb
 			if( TheGame.Instance.GetTrackID() > 4 ) {
 				AudioManager.Instance.PlayTitle("Racing03");
 			} else if( TheGame.Instance.GetTrackID() > 2 ) {
@@ -627,7 +627,7 @@ public class RacingState : MonoBehaviour {
 		if( stateEnd == true ) {
 			
 			// prepare for next state
-			TheGame.Instance.SetRaceStatus(0);
+			TheGame.Instance.SetRaceStatus(TheGame.RACE_STATUS.NONE);
 			
 			if( TheGame.Instance.GetMode() == (int)TheGame._Mode.Champ ) {
 				int currTrack = GameSaveData.Instance().GetChampTrack();
@@ -797,7 +797,7 @@ public class RacingState : MonoBehaviour {
 			// listen to tutor end...
 			HudEventsManager.Instance.AddListener(this,"OnTutorShowBasicHUDEnded");
 		} else {
-			TheGame.Instance.SetRaceStatus(1);
+			TheGame.Instance.SetRaceStatus(TheGame.RACE_STATUS.STARTED);
 			HudEventsManager.Instance.Dispatch(this,PrepareStarted);
 		}
 	}
@@ -810,7 +810,7 @@ public class RacingState : MonoBehaviour {
 			TheGame.Instance.SaveConfig();
 		}
 		
-		TheGame.Instance.SetRaceStatus(1);
+		TheGame.Instance.SetRaceStatus(TheGame.RACE_STATUS.STARTED);
 		HudEventsManager.Instance.Dispatch(this,PrepareStarted);	
 	}
 }

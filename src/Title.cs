@@ -49,7 +49,7 @@ public class Title : MonoBehaviour {
 		TheGame.Instance.SetRaceStatus( TheGame.RACE_STATUS.NONE );
 		TheGame.Instance.SetCar( -1 );
 		TheGame.Instance.SetTrack( -1 );
-		TheGame.Instance.SetMode( 0 );
+		TheGame.Instance.SetMode( (int)TheGame._Mode.None );
 		
 		string titleCarName = "Prefabs/Cars/";
 		if( TheGame.Instance.IsTutorActive() ) {
