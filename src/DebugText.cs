@@ -22,7 +22,7 @@ public class DebugText : MonoBehaviour {
             if(_instance == null) {
                 _instance = Helpers.GetComponentByName("DebugText", typeof(DebugText)) as DebugText;
                 if(_instance == null) {
-                    _container = (GameObject) Instantiate((GameObject) Resources.Load("Prefabs/DebugText"));
+                    _container = (GameObject) Instantiate(Resources.Load("Prefabs/DebugText"));
                     _instance = _container.AddComponent(typeof(DebugText)) as DebugText;
                     DontDestroyOnLoad(_container);
                 }

@@ -13,8 +13,7 @@ public class GoogleAdMobScript : MonoBehaviour
 	static public void Request( int adUnitType = AD_FULLSCREEN ) {
 		if( adType == adUnitType ) return;
 		
-		int adSave = adType;
-		if( adSave == AD_BANNER ) {
+		if( adType == AD_BANNER ) {
 			bannerView.Hide();
 		}
 

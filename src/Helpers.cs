@@ -98,9 +98,7 @@ public static class Helpers
 	
 	public static GameObject GetGameObjByName(string objName)
 	{
-		GameObject searchedObj = GameObject.Find(objName);
-		
-		return searchedObj;
+		return GameObject.Find(objName);
 	}
 	
 	public static Component GetComponentByName(string objName, Type compType)
@@ -325,18 +323,14 @@ public static class Helpers
 	
 	public static string Encrypt(string textToEncrypt, string encryptKey)
 	{
-		string cipher = XOREncryptionDecryption.
+		return XOREncryptionDecryption.
 			XOREncryptionDecryption.Encode(textToEncrypt, encryptKey);
-		
-		return cipher;
 	}
 	
 	public static string Decrypt(string textToDecrypt, string decryptKey)
 	{
-		string plaintext = XOREncryptionDecryption.
+		return XOREncryptionDecryption.
 			XOREncryptionDecryption.Decode(textToDecrypt, decryptKey);
-		
-		return plaintext;
 	}
 	
 	public static float Atan2(float x, float y)
@@ -358,7 +352,7 @@ public static class Helpers
 		int fMax = (int)(max * 1000);
 
 		int tmp = Randomizer.Next(fMin, fMax);
-		return (float)tmp / 1000.0f;
+		return tmp / 1000.0f;
 	}
 
 	public static bool StringMatched(string str1, string str2, bool ignoreCase)
