@@ -630,12 +630,12 @@ public class RacingState : MonoBehaviour {
 			TheGame.Instance.SetRaceStatus(TheGame.RACE_STATUS.NONE);
 			
 			if( TheGame.Instance.GetMode() == (int)TheGame._Mode.Champ ) {
-				int currTrack = GameSaveData.Instance().GetChampTrack();
+				int champTrack = GameSaveData.Instance().GetChampTrack();
 				int maxTrack = TheGame.Instance.GetTrackDataCount(GameSaveData.Instance().GetChampLevel());
 				
 				// The championship is over once its saved track index reaches the level's track
 				// count; only then are unlocks checked.
-				if( currTrack >= maxTrack ) {
+				if( champTrack >= maxTrack ) {
 					// set unlock carpaint or car
 					
 					int _unlockCount = 0;
